@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using MiroConnect.JsonBuilders;
+
+namespace MiroConnect.JSON.Items
+{
+    /// <summary>
+    /// Grasshopper component that builds one text item request body per index across the content
+    /// and position lists.
+    /// </summary>
+    public class TextJsonComponent : GH_Component
+    {
+        public TextJsonComponent()
+            : base("Text JSON", "TextJSON",
+                  "Builds Miro text item request body JSONs from lists of inputs.",
+                  "MiroConnect", "Items JSON") { }
+
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddTextParameter("Content", "C", "List or tree of text contents.", GH_ParamAccess.tree);
+            pManager.AddTextParameter("Position JSON", "G", "List or tree of Position JSONs from the Position component.", GH_ParamAccess.tree);
+            pManager.AddTextParameter("Style JSON", "S", "Style JSON from the Text Style component (optional).", GH_ParamAccess.tree);
+            pManager.AddTextParameter("Parent JSON", "P", "List or tree of Parent JSONs from the Parent component (optional).", GH_ParamAccess.tree);
+
+            pManager[2].Optional = true;
+            pManager[3].Optional = true;
+        }
+
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.AddTextParameter("Item JSON", "J", "List of text request body JSONs for use with Create Item.", GH_ParamAccess.list);
+        }
+
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            var contentTree = new GH_Structure<GH_String>();
+            var positionTree = new GH_Structure<GH_String>();
+            var styleTree = new GH_Structure<GH_String>();
+            var parentTree = new GH_Structure<GH_String>();
+
+            // Content and position are both required; failing to read either produces no output.
+            if (!DA.GetDataTree(0, out contentTree)) return;
+            if (!DA.GetDataTree(1, out positionTree)) return;
+            DA.GetDataTree(2, out styleTree);
+            DA.GetDataTree(3, out parentTree);
+
+            var contents = Flatten(contentTree);
+            var positions = Flatten(positionTree);
+            var styles = Flatten(styleTree);
+            var parents = Flatten(parentTree);
+
+            // The longer of the two required lists sets the count; the shorter one repeats its
+            // last entry.
+            int count = Math.Max(contents.Count, positions.Count);
+            // Guards against both lists being empty after null items are removed.
+            if (count == 0) return;
+
+            var results = new List<string>(count);
+            for (int i = 0; i < count; i++)
+            {
+                results.Add(TextBuilders.BuildTextBody(
+                    Pick(contents, i),
+                    Pick(positions, i),
+                    Pick(styles, i),
+                    Pick(parents, i)));
+            }
+
+            DA.SetDataList(0, results);
+        }
+
+        /// <summary>
+        /// Branch boundaries are discarded here, so a tree and a flat list with the same items give
+        /// the same output.
+        /// </summary>
+        private static List<string> Flatten(GH_Structure<GH_String> tree)
+        {
+            var result = new List<string>();
+            foreach (var branch in tree.Branches)
+                foreach (var item in branch)
+                    if (item != null) result.Add(item.Value);
+            return result;
+        }
+
+        /// <summary>
+        /// Null when empty, otherwise clamps i to the last index.
+        /// </summary>
+        private static string Pick(IList<string> list, int i)
+            => list.Count == 0 ? null : list[Math.Min(i, list.Count - 1)];
+
+        protected override System.Drawing.Bitmap Icon => Properties.Resources.MC_TextJson;
+
+        public override Guid ComponentGuid => new Guid("e1f2a3b4-c5d6-4e7f-8a9b-0c1d2e3f4a5b");
+    }
+}
