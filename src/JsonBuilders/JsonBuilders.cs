@@ -243,6 +243,102 @@ namespace MiroConnect.JsonBuilders
     }
 
     // -------------------------------------------------------------------------
+    // CardBuilders
+    // -------------------------------------------------------------------------
+    public static class CardBuilders
+    {
+        public static string BuildCardStyle(string cardColor)
+        {
+            var obj = new JObject();
+            if (!string.IsNullOrWhiteSpace(cardColor))
+                obj["cardTheme"] = cardColor;
+
+            return obj.ToString(Newtonsoft.Json.Formatting.None);
+        }
+
+        /// <summary>
+        /// Title, description and due date go under data; geometry, style and parent are placed as
+        /// BuildShapeBody places them.
+        /// </summary>
+        public static string BuildCardBody(string title, string description, string dueDate,
+            string geometryJson, string styleJson, string parentJson)
+        {
+            var body = new JObject();
+
+            var data = new JObject();
+            if (!string.IsNullOrWhiteSpace(title)) data["title"] = title;
+            if (!string.IsNullOrWhiteSpace(description)) data["description"] = description;
+            if (!string.IsNullOrWhiteSpace(dueDate)) data["dueDate"] = dueDate;
+            body["data"] = data;
+
+            SharedBuilders.ApplyGeometry(body, geometryJson);
+
+            if (!string.IsNullOrWhiteSpace(styleJson))
+                body["style"] = JObject.Parse(styleJson);
+
+            SharedBuilders.ApplyParent(body, parentJson);
+
+            return body.ToString(Newtonsoft.Json.Formatting.None);
+        }
+    }
+
+    // -------------------------------------------------------------------------
+    // ConnectorBuilders
+    // -------------------------------------------------------------------------
+    public static class ConnectorBuilders
+    {
+        private static readonly string[] Routings = { "curved", "elbowed", "straight" };
+
+        /// <summary>
+        /// lineStyle is either a routing value, kept as "shape", or a dash pattern, kept as
+        /// "strokeStyle". Blanks and a width of zero or less are left out, and the width goes out
+        /// as a string in the invariant culture, as in the other style builders.
+        /// </summary>
+        public static string BuildConnectorStyle(string lineStyle, string strokeColor, double strokeWidth)
+        {
+            var obj = new JObject();
+            if (!string.IsNullOrWhiteSpace(lineStyle))
+            {
+                bool routing = Array.Exists(Routings, r => string.Equals(r, lineStyle, StringComparison.OrdinalIgnoreCase));
+                obj[routing ? "shape" : "strokeStyle"] = lineStyle;
+            }
+            if (!string.IsNullOrWhiteSpace(strokeColor))
+                obj["strokeColor"] = strokeColor;
+            if (strokeWidth > 0)
+                obj["strokeWidth"] = strokeWidth.ToString(System.Globalization.CultureInfo.InvariantCulture);
+
+            return obj.ToString(Newtonsoft.Json.Formatting.None);
+        }
+
+        /// <summary>
+        /// The API takes the routing at the top of the body, so a "shape" in the style JSON is
+        /// lifted out of it; the rest of the style goes under style.
+        /// </summary>
+        public static string BuildConnectorBody(string startItemId, string endItemId, string styleJson)
+        {
+            var body = new JObject
+            {
+                ["startItem"] = new JObject { ["id"] = startItemId },
+                ["endItem"] = new JObject { ["id"] = endItemId }
+            };
+
+            if (!string.IsNullOrWhiteSpace(styleJson))
+            {
+                var style = JObject.Parse(styleJson);
+                if (style["shape"] != null)
+                {
+                    body["shape"] = style["shape"];
+                    style.Remove("shape");
+                }
+                if (style.Count > 0)
+                    body["style"] = style;
+            }
+
+            return body.ToString(Newtonsoft.Json.Formatting.None);
+        }
+    }
+
+    // -------------------------------------------------------------------------
     // SharedBuilders — geometry and parent helpers shared across builder classes
     // -------------------------------------------------------------------------
     public static class SharedBuilders

@@ -47,7 +47,8 @@ namespace MiroConnect.HTTP.Boards
                 // Each lookup is null-conditional, so a missing team object or field gives a null
                 // output instead of an exception.
                 DA.SetData(1, json["team"]?["name"]?.ToString());
-                DA.SetData(2, json["createdAt"]?.ToString());
+                // JObject.Parse reads the date as a DateTime, so it is written back as ISO 8601.
+                DA.SetData(2, (json["createdAt"] as JValue)?.ToString("yyyy-MM-dd'T'HH:mm:ssK", System.Globalization.CultureInfo.InvariantCulture));
             }
             catch (Exception ex)
             {
