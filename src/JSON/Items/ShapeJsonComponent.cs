@@ -27,6 +27,7 @@ namespace MiroConnect.JSON.Items
             pManager.AddTextParameter("Style JSON", "S", "Style JSON from the Shape Style component (optional).", GH_ParamAccess.tree);
             pManager.AddTextParameter("Parent JSON", "P", "List or tree of Parent JSONs from the Parent component (optional).", GH_ParamAccess.tree);
 
+            pManager[0].Optional = true;
             pManager[1].Optional = true;
             pManager[3].Optional = true;
             pManager[4].Optional = true;
