@@ -140,8 +140,8 @@ namespace MiroConnect.HTTP.Items
 
                     // Both branches' responses must be JSON objects; otherwise the item is counted
                     // as failed even though it may have been created.
-                    var parsed2 = JObject.Parse(response);
-                    ids.Add(parsed2["id"]?.ToString());
+                    var createdItem = JObject.Parse(response);
+                    ids.Add(createdItem["id"]?.ToString());
                     responses.Add(response);
                 }
                 catch (Exception ex)
