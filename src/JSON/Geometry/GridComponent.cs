@@ -40,12 +40,12 @@ namespace MiroConnect.JSON.Geometry
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            int count = 1, rows = 4;
+            int count = 1, itemsPerRow = 4;
             double width = 200, height = 200, gapX = 20, gapY = 20;
             double originX = 0, originY = 0;
 
             DA.GetData(0, ref count);
-            DA.GetData(1, ref rows);
+            DA.GetData(1, ref itemsPerRow);
             DA.GetData(2, ref width);
             DA.GetData(3, ref height);
             DA.GetData(4, ref gapX);
@@ -55,7 +55,7 @@ namespace MiroConnect.JSON.Geometry
 
             // Both values are clamped to at least 1; a per-row value of zero would otherwise
             // divide by zero, and a count of zero still yields one cell.
-            if (rows < 1) rows = 1;
+            if (itemsPerRow < 1) itemsPerRow = 1;
             if (count < 1) count = 1;
 
             // Cell pitch is item size plus gap, since consecutive centers are one full cell apart.
@@ -65,10 +65,9 @@ namespace MiroConnect.JSON.Geometry
             var results = new List<string>(count);
             for (int i = 0; i < count; i++)
             {
-                // The variable named rows holds the items per row, so col wraps at that value and
-                // row grows every full row.
-                int col = i % rows;
-                int row = i / rows;
+                // col wraps at the items per row, and row grows every full row.
+                int col = i % itemsPerRow;
+                int row = i / itemsPerRow;
                 // Example: with 4 per row, width 200 and gap 20, item 5 has col 1 and row 1,
                 // giving a center at (originX + 220, originY + 220).
                 double x = originX + col * cellW;
